@@ -122,14 +122,15 @@ namespace VisioShapeExporter
 
         /// <summary>
         /// Runs on a worker thread started by exe. It writes one SVG file per selected shape into
-        /// oldPath and then shows a summary.
+        /// oldPath and then shows a summary. The dialog's controls are set and closed through
+        /// Invoke, on the dialog's own thread.
         /// </summary>
         private void threadExeForSelected()
         {
             if (oldSelection != null)
             {
                 int selected = oldSelection.Count;
-                oldProgressBar.Maximum = selected;
+                oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Maximum = selected; }));
                 String res = "The following shapes have been sent to DALMELIO.";
                 for (int i = 0; i < selected; i++)
                 {
@@ -141,13 +142,13 @@ namespace VisioShapeExporter
                     // same file path.
                     name = name.Replace(':', '_');
                     //update progress
-                    oldProgressLabel.Text = "Exporting... " + name;
+                    oldForm.Invoke(new MethodInvoker(delegate { oldProgressLabel.Text = "Exporting... " + name; }));
                     // Only shapes 0..19 are added to the summary text.
                     if (MAX_SHAPE_NAME_ELEMENT > i)
                     {
                         res = res + "\n  " + name;
                     }
-                    oldProgressBar.Value = (i + 1);
+                    oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Value = (i + 1); }));
                     //construct the file name
                     String shapeFileName = oldPath + "\\" + name + ".svg";
                     //export the shapes as an image
@@ -161,7 +162,7 @@ namespace VisioShapeExporter
                 }
                 // The progress dialog is closed before the summary box, so the two are never shown
                 // together.
-                oldForm.Close();
+                oldForm.Invoke(new MethodInvoker(oldForm.Close));
 
                 // The selection count was checked before the dialog opened, so this is normally
                 // true.
@@ -183,7 +184,7 @@ namespace VisioShapeExporter
             if (shapes != null)
             {
                 int selected = shapes.Count;
-                oldProgressBar.Maximum = selected;
+                oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Maximum = selected; }));
                 String res = "The following shapes have been sent to DALMELIO.";
                 for (int i = 0; i < selected; i++)
                 {
@@ -192,12 +193,12 @@ namespace VisioShapeExporter
                     name = name.Replace('/', '_');
                     name = name.Replace(':', '_');
                     //update progress
-                    oldProgressLabel.Text = "Exporting... " + name;
+                    oldForm.Invoke(new MethodInvoker(delegate { oldProgressLabel.Text = "Exporting... " + name; }));
                     if (MAX_SHAPE_NAME_ELEMENT > i)
                     {
                         res = res + "\n  " + name;
                     }
-                    oldProgressBar.Value = (i + 1);
+                    oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Value = (i + 1); }));
                     //construct the file name
                     String shapeFileName = oldPath + "\\" + name + ".svg";
                     //export the shapes as an image
@@ -205,7 +206,7 @@ namespace VisioShapeExporter
                 }
                 // Unlike the selected-shapes path, the dialog closes before the summary tail is
                 // built. The order has no effect on the text.
-                oldForm.Close();
+                oldForm.Invoke(new MethodInvoker(oldForm.Close));
                 if (MAX_SHAPE_NAME_ELEMENT < selected)
                 {
                     res = res + "\n  ...\nTotal: " + selected;

@@ -96,6 +96,10 @@ namespace VisioShapeExporter
             // Cleared on close, so the next time the reused dialog is shown it starts a new
             // export.
             _lock = false;
+            // Mono drops the deactivation of a dialog whose thread ends at once, and then raises
+            // no Activated at the next showing; so the closing dialog is marked inactive here.
+            Message deactivate = Message.Create(Handle, 0x0006 /* WM_ACTIVATE */, IntPtr.Zero, IntPtr.Zero);
+            WndProc(ref deactivate);
         }
 
         private void ExporterProgressDialog_Activated(object sender, System.EventArgs e)

@@ -1,0 +1,38 @@
+using Microsoft.Office.Core;
+
+namespace VisioShapeExporter
+{
+    public partial class Connect
+    {
+        public void OnConnection(object application,
+           Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            visioApplication = (Microsoft.Office.Interop.Visio.Application)application;
+            vsoApplication = visioApplication;
+            addInInstance = addInInst;
+            vsoApplication.DocumentOpened += vsoApplication_DocumentOpened;
+            vsoApplication.DocumentCreated += vsoApplication_DocumentCreated;
+        }
+
+        /// <summary>
+        /// Adds the command bar with the two export buttons once; a later document finds them
+        /// there.
+        /// </summary>
+        private void SetMenus()
+        {
+            if (commandBar != null)
+            {
+                return;
+            }
+            commandBars = (CommandBars)visioApplication.CommandBars;
+            commandBar = commandBars.Add(EXPORTER_NAME);
+            commandBarButton = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
+            commandBarButton.Caption = MENU_SELECT_EXPORT;
+            commandBarButton.Click += OnCommandBarButtonClick;
+            commandBarButton2 = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
+            commandBarButton2.Caption = MENU_ALL_EXPORT;
+            commandBarButton2.Click += OnCommandBarButtonClick2;
+            commandBar.Visible = true;
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Extensibility;
+using Microsoft.Office.Core;
+using VisioShapeExporter;
+using Xunit;
+using Visio = Microsoft.Office.Interop.Visio;
+
+// Each test joins Connect to the stand-in host as Visio does, and clicks its buttons.
+public class ConnectTests : IDisposable
+{
+    private const string HEADER = "The following shapes have been sent to DALMELIO.";
+    private readonly Visio.Application visio = new Visio.Application();
+    private readonly string document = "Test" + Guid.NewGuid().ToString("N") + ".vsd";
+
+    public ConnectTests()
+    {
+        Array custom = new object[0];
+        Connect connect = new Connect();
+        connect.OnConnection(visio, ext_ConnectMode.ext_cm_Startup, connect, ref custom);
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Folder))
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    private string Folder
+    {
+        get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".vpvisiosendto", document); }
+    }
+
+    private string[] Files()
+    {
+        return Directory.GetFiles(Folder).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal).ToArray();
+    }
+
+    private static string[] Names(int count)
+    {
+        return Enumerable.Range(1, count).Select(i => "Shape" + i).ToArray();
+    }
+
+    private CommandBarButton[] Buttons()
+    {
+        CommandBar bar = visio.CommandBars.Cast<CommandBar>().Single();
+        Assert.Equal(Connect.EXPORTER_NAME, bar.Name);
+        return bar.Controls.Cast<CommandBarButton>().ToArray();
+    }
+
+    private static Form OpenForm(Func<Form, bool> match)
+    {
+        Form[] forms = new Form[0];
+        try
+        {
+            forms = new ArrayList(System.Windows.Forms.Application.OpenForms).Cast<Form>().ToArray();
+        }
+        catch (ArgumentException)
+        {
+            // The list changed while it was copied; the caller asks again.
+        }
+        return forms.FirstOrDefault(match);
+    }
+
+    /// <summary>Waits until a form that matches is open, or until none is.</summary>
+    private static Form WaitFor(Func<Form, bool> match, bool open)
+    {
+        Form form = OpenForm(match);
+        for (int i = 0; i < 400 && (form != null) != open; i++)
+        {
+            Thread.Sleep(50);
+            form = OpenForm(match);
+        }
+        return form;
+    }
+
+    /// <summary>Clicks the button, then reads and closes the message box it ends with.</summary>
+    private string Click(CommandBarButton button)
+    {
+        new Thread(button.Execute).Start();
+        Form box = WaitFor(form => form.GetType().Name == "MessageBoxForm" && form.IsHandleCreated, true);
+        Assert.NotNull(box);
+        // Under Mono, Close from another thread is posted, so the dialog may go a moment later.
+        Assert.Null(WaitFor(form => form is ExporterProgressDialog && form.Visible, false));
+        string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+        box.Invoke(new Action(box.Close));
+        return text;
+    }
+
+    [Fact]
+    public void OpenedAndCreatedDocumentsGetTheTwoButtonsOnce()
+    {
+        visio.OpenDocument(document, "Rectangle");
+        visio.CreateDocument("Drawing1");
+
+        Assert.Equal(new[] { Connect.MENU_SELECT_EXPORT, Connect.MENU_ALL_EXPORT },
+            Buttons().Select(button => button.Caption));
+    }
+
+    [Fact]
+    public void SendSelectedWritesOneFilePerSelectedShape()
+    {
+        visio.OpenDocument(document, "Rectangle", "Flow/Start:1", "Circle");
+        Visio.Shapes shapes = ((Visio.Page)visio.ActiveWindow.PageAsObj).Shapes;
+        visio.ActiveWindow.Selected.AddRange(new[] { shapes[1], shapes[2] });
+
+        Assert.Equal(HEADER + "\n  Rectangle\n  Flow_Start_1", Click(Buttons()[0]));
+        Assert.Equal(new[] { "Flow_Start_1.svg", "Rectangle.svg" }, Files());
+    }
+
+    [Fact]
+    public void SendAllListsTwentyNamesAndTheTotal()
+    {
+        visio.OpenDocument(document, Names(25));
+
+        string names = string.Concat(Names(20).Select(name => "\n  " + name));
+        Assert.Equal(HEADER + names + "\n  ...\nTotal: 25", Click(Buttons()[1]));
+        Assert.Equal(25, Files().Length);
+    }
+
+    [Fact]
+    public void NothingSelectedAndAnEmptyPageOnlyWarn()
+    {
+        visio.OpenDocument(document, "Rectangle");
+        Assert.Equal("No shape is selected! Please select at least one shape in the page.", Click(Buttons()[0]));
+
+        visio.CreateDocument(document);
+        Assert.Equal("No shape is inside the Page! Please add at least one shape in the page.", Click(Buttons()[1]));
+        Assert.Empty(Files());
+    }
+
+    [Fact]
+    public void ReusedDialogRunsASecondExport()
+    {
+        visio.OpenDocument(document, Names(20));
+        visio.ActiveWindow.Selected.Add(((Visio.Page)visio.ActiveWindow.PageAsObj).Shapes[3]);
+
+        Assert.Equal(HEADER + "\n  Shape3", Click(Buttons()[0]));
+        // Exactly 20 shapes are all named, with no total.
+        Assert.Equal(HEADER + string.Concat(Names(20).Select(name => "\n  " + name)), Click(Buttons()[1]));
+        Assert.Equal(20, Files().Length);
+    }
+}
