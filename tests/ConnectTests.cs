@@ -69,39 +69,32 @@ public class ConnectTests : IDisposable
         return forms.FirstOrDefault(match);
     }
 
-    /// <summary>Waits until a form that matches is open, or until none is.</summary>
-    private static Form WaitFor(Func<Form, bool> match, bool open)
-    {
-        Form form = OpenForm(match);
-        for (int i = 0; i < 400 && (form != null) != open; i++)
-        {
-            Thread.Sleep(50);
-            form = OpenForm(match);
-        }
-        return form;
-    }
-
     /// <summary>Clicks the button, then reads and closes the message box it ends with.</summary>
     private string Click(CommandBarButton button)
     {
         new Thread(button.Execute).Start();
-        Form box = WaitFor(form => form.GetType().Name == "MessageBoxForm" && form.IsHandleCreated, true);
+        Form box = null;
+        for (int i = 0; i < 400 && box == null; i++)
+        {
+            Thread.Sleep(50);
+            box = OpenForm(form => form.GetType().Name == "MessageBoxForm" && form.IsHandleCreated);
+        }
         Assert.NotNull(box);
-        // Under Mono, Close from another thread is posted, so the dialog may go a moment later.
-        Assert.Null(WaitFor(form => form is ExporterProgressDialog && form.Visible, false));
+        Assert.Null(OpenForm(form => form is ExporterProgressDialog && form.Visible));
         string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
         box.Invoke(new Action(box.Close));
         return text;
     }
 
     [Fact]
-    public void OpenedAndCreatedDocumentsGetTheTwoButtonsOnce()
+    public void CreatedAndOpenedDocumentsGetTheTwoButtonsOnce()
     {
-        visio.OpenDocument(document, "Rectangle");
+        string[] captions = { Connect.MENU_SELECT_EXPORT, Connect.MENU_ALL_EXPORT };
         visio.CreateDocument("Drawing1");
+        Assert.Equal(captions, Buttons().Select(button => button.Caption));
 
-        Assert.Equal(new[] { Connect.MENU_SELECT_EXPORT, Connect.MENU_ALL_EXPORT },
-            Buttons().Select(button => button.Caption));
+        visio.OpenDocument(document, "Rectangle");
+        Assert.Equal(captions, Buttons().Select(button => button.Caption));
     }
 
     [Fact]
