@@ -76,8 +76,8 @@ namespace VisioShapeExporter
         {
             try
             {
-                // The current document's name becomes the export subfolder name, so this must be
-                // set before any menu click.
+                // The document opened last; the export subfolder is named after the active
+                // window's document.
                 _currentdoc = document;
                 
                 SetMenus();
@@ -127,6 +127,8 @@ namespace VisioShapeExporter
         /// </summary>
         private void threadExeForSelected()
         {
+            // The other command resets the field while this runs, so the export keeps its own.
+            Selection oldSelection = this.oldSelection;
             if (oldSelection != null)
             {
                 int selected = oldSelection.Count;
@@ -138,9 +140,12 @@ namespace VisioShapeExporter
                     String name = oldSelection[i + 1].Name;
                     //make sure the name will not include some special characters.
                     name = name.Replace('/', '_');
-                    // Names that differ only by '/' or ':' (such as "a/b" and "a:b") end up at the
-                    // same file path.
+                    // Names that differ only by such characters (such as "a/b" and "a:b") end up at
+                    // the same file path.
                     name = name.Replace(':', '_');
+                    // '\\' joins the path below; the others are those a file name cannot hold.
+                    name = name.Replace('\\', '_');
+                    name = String.Join("_", name.Split(Path.GetInvalidFileNameChars()));
                     //update progress
                     oldForm.Invoke(new MethodInvoker(delegate { oldProgressLabel.Text = "Exporting... " + name; }));
                     // Only shapes 0..19 are added to the summary text.
@@ -181,6 +186,7 @@ namespace VisioShapeExporter
         /// </summary>
         private void threadExeAll()
         {
+            Microsoft.Office.Interop.Visio.Shapes shapes = this.shapes;
             if (shapes != null)
             {
                 int selected = shapes.Count;
@@ -192,6 +198,8 @@ namespace VisioShapeExporter
                     //make sure the name will not include some special characters.
                     name = name.Replace('/', '_');
                     name = name.Replace(':', '_');
+                    name = name.Replace('\\', '_');
+                    name = String.Join("_", name.Split(Path.GetInvalidFileNameChars()));
                     //update progress
                     oldForm.Invoke(new MethodInvoker(delegate { oldProgressLabel.Text = "Exporting... " + name; }));
                     if (MAX_SHAPE_NAME_ELEMENT > i)
@@ -363,7 +371,7 @@ namespace VisioShapeExporter
                     String path = getPath();
                     if (path != null)
                     {
-                        String pageName = _currentdoc.Name;
+                        String pageName = visioApplication.ActiveWindow.Document.Name;
                         path = path + "\\" + pageName;
                         // Creates the base and document folders if they are missing. An existing
                         // folder is left as it is.
@@ -393,7 +401,7 @@ namespace VisioShapeExporter
                     String path = getPath();
                     if (path != null)
                     {
-                        String pageName = _currentdoc.Name;
+                        String pageName = visioApplication.ActiveWindow.Document.Name;
                         path = path + "\\" + pageName;
                         System.IO.Directory.CreateDirectory(path);
                         exportSelectedShape(path);

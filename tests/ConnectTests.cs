@@ -17,12 +17,17 @@ public class ConnectTests : IDisposable
     private const string HEADER = "The following shapes have been sent to DALMELIO.";
     private readonly Visio.Application visio = new Visio.Application();
     private readonly string document = "Test" + Guid.NewGuid().ToString("N") + ".vsd";
+    private readonly Connect connect = new Connect();
+    private readonly Label label;
 
     public ConnectTests()
     {
         Array custom = new object[0];
-        Connect connect = new Connect();
         connect.OnConnection(visio, ext_ConnectMode.ext_cm_Startup, connect, ref custom);
+        Form dialog = (Form)typeof(Connect).GetField("dialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+        label = dialog.Controls.OfType<Label>().Single();
+        // The progress is shown from the dialog's own thread; else this ends the export.
+        label.TextChanged += (sender, e) => Assert.False(label.InvokeRequired);
     }
 
     public void Dispose()
@@ -100,22 +105,27 @@ public class ConnectTests : IDisposable
     [Fact]
     public void SendSelectedWritesOneFilePerSelectedShape()
     {
-        visio.OpenDocument(document, "Rectangle", "Flow/Start:1", "Circle");
-        Visio.Shapes shapes = ((Visio.Page)visio.ActiveWindow.PageAsObj).Shapes;
-        visio.ActiveWindow.Selected.AddRange(new[] { shapes[1], shapes[2] });
+        visio.OpenDocument(document, "Rectangle", "Flow/Start:1", "In\\Out", "Circle");
+        Visio.Window window = visio.ActiveWindow;
+        Visio.Shapes shapes = ((Visio.Page)window.PageAsObj).Shapes;
+        window.Selected.AddRange(new[] { shapes[1], shapes[2], shapes[3] });
+        // A later document is open, and the user goes back to the first one's window.
+        visio.CreateDocument("Drawing1");
+        visio.ActiveWindow = window;
 
-        Assert.Equal(HEADER + "\n  Rectangle\n  Flow_Start_1", Click(Buttons()[0]));
-        Assert.Equal(new[] { "Flow_Start_1.svg", "Rectangle.svg" }, Files());
+        Assert.Equal(HEADER + "\n  Rectangle\n  Flow_Start_1\n  In_Out", Click(Buttons()[0]));
+        Assert.Equal(new[] { "Flow_Start_1.svg", "In_Out.svg", "Rectangle.svg" }, Files());
     }
 
     [Fact]
     public void SendAllListsTwentyNamesAndTheTotal()
     {
-        visio.OpenDocument(document, Names(25));
+        visio.OpenDocument(document, Names(24).Concat(new[] { "In\\Out" }).ToArray());
 
         string names = string.Concat(Names(20).Select(name => "\n  " + name));
         Assert.Equal(HEADER + names + "\n  ...\nTotal: 25", Click(Buttons()[1]));
         Assert.Equal(25, Files().Length);
+        Assert.Contains("In_Out.svg", Files());
     }
 
     [Fact]
@@ -134,6 +144,10 @@ public class ConnectTests : IDisposable
     {
         visio.OpenDocument(document, Names(20));
         visio.ActiveWindow.Selected.Add(((Visio.Page)visio.ActiveWindow.PageAsObj).Shapes[3]);
+        // The other command is clicked once while the selected shape is being exported.
+        EventHandler clickAll = null;
+        clickAll = (sender, e) => { label.TextChanged -= clickAll; Buttons()[1].Execute(); };
+        label.TextChanged += clickAll;
 
         Assert.Equal(HEADER + "\n  Shape3", Click(Buttons()[0]));
         // Exactly 20 shapes are all named, with no total.

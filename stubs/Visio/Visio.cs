@@ -14,15 +14,16 @@ namespace Microsoft.Office.Interop.Visio
     public class Application
     {
         public CommandBars CommandBars { get; } = new CommandBars();
-        public Window ActiveWindow { get; private set; }
+        /// <summary>Set to switch to the window of another open document.</summary>
+        public Window ActiveWindow { get; set; }
         public event EApplication_DocumentOpenedEventHandler DocumentOpened;
         public event EApplication_DocumentCreatedEventHandler DocumentCreated;
 
         /// <summary>Opens a document whose page holds shapes of the given names.</summary>
         public Document OpenDocument(string name, params string[] shapeNames)
         {
-            ActiveWindow = new Window(new Page(shapeNames));
             Document document = new Document { Name = name };
+            ActiveWindow = new Window(new Page(shapeNames)) { Document = document };
             DocumentOpened?.Invoke(document);
             return document;
         }
@@ -30,8 +31,8 @@ namespace Microsoft.Office.Interop.Visio
         /// <summary>Creates a new document with an empty page.</summary>
         public Document CreateDocument(string name)
         {
-            ActiveWindow = new Window(new Page());
             Document document = new Document { Name = name };
+            ActiveWindow = new Window(new Page()) { Document = document };
             DocumentCreated?.Invoke(document);
             return document;
         }
@@ -51,6 +52,7 @@ namespace Microsoft.Office.Interop.Visio
 
         public Window(Page page) { this.page = page; }
 
+        public Document Document { get; set; }
         public object PageAsObj { get { return page; } }
         /// <summary>What is selected at this moment, as a new object.</summary>
         public Selection Selection { get { return new Selection(Selected); } }
