@@ -189,10 +189,10 @@ namespace VisioShapeExporter
             Microsoft.Office.Interop.Visio.Shapes shapes = this.shapes;
             if (shapes != null)
             {
-                int selected = shapes.Count;
-                oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Maximum = selected; }));
+                int count = shapes.Count;
+                oldForm.Invoke(new MethodInvoker(delegate { oldProgressBar.Maximum = count; }));
                 String res = "The following shapes have been sent to DALMELIO.";
-                for (int i = 0; i < selected; i++)
+                for (int i = 0; i < count; i++)
                 {
                     String name = shapes[i + 1].Name;
                     //make sure the name will not include some special characters.
@@ -215,12 +215,12 @@ namespace VisioShapeExporter
                 // Unlike the selected-shapes path, the dialog closes before the summary tail is
                 // built. The order has no effect on the text.
                 oldForm.Invoke(new MethodInvoker(oldForm.Close));
-                if (MAX_SHAPE_NAME_ELEMENT < selected)
+                if (MAX_SHAPE_NAME_ELEMENT < count)
                 {
-                    res = res + "\n  ...\nTotal: " + selected;
+                    res = res + "\n  ...\nTotal: " + count;
                 }
 
-                if (selected > 0)
+                if (count > 0)
                 {
                     MessageBox.Show(
                         res,
@@ -327,14 +327,14 @@ namespace VisioShapeExporter
                 // Every shape on the active page is exported, selected or not.
                 shapes = ((Page)visioApplication.ActiveWindow.PageAsObj).Shapes;
                
-                int selected = 0;
+                int count = 0;
                 if (shapes != null)
                 {
-                    selected = shapes.Count;
+                    count = shapes.Count;
                 }
 
                 // An empty or null page shape list shows a message instead of the dialog.
-                if (selected <= 0)
+                if (count <= 0)
                 {
                     MessageBox.Show(
                         "No shape is inside the Page! Please add at least one shape in the page.",
@@ -371,8 +371,8 @@ namespace VisioShapeExporter
                     String path = getPath();
                     if (path != null)
                     {
-                        String pageName = visioApplication.ActiveWindow.Document.Name;
-                        path = path + "\\" + pageName;
+                        String documentName = visioApplication.ActiveWindow.Document.Name;
+                        path = path + "\\" + documentName;
                         // Creates the base and document folders if they are missing. An existing
                         // folder is left as it is.
                         System.IO.Directory.CreateDirectory(path);
@@ -401,8 +401,8 @@ namespace VisioShapeExporter
                     String path = getPath();
                     if (path != null)
                     {
-                        String pageName = visioApplication.ActiveWindow.Document.Name;
-                        path = path + "\\" + pageName;
+                        String documentName = visioApplication.ActiveWindow.Document.Name;
+                        path = path + "\\" + documentName;
                         System.IO.Directory.CreateDirectory(path);
                         exportSelectedShape(path);
                     }
