@@ -26,12 +26,12 @@ namespace VisioShapeExporter
             }
             commandBars = (CommandBars)visioApplication.CommandBars;
             commandBar = commandBars.Add(EXPORTER_NAME);
-            commandBarButton = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
-            commandBarButton.Caption = MENU_SELECT_EXPORT;
-            commandBarButton.Click += OnCommandBarButtonClick;
-            commandBarButton2 = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
-            commandBarButton2.Caption = MENU_ALL_EXPORT;
-            commandBarButton2.Click += OnCommandBarButtonClick2;
+            selectExportButton = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
+            selectExportButton.Caption = MENU_SELECT_EXPORT;
+            selectExportButton.Click += OnSelectExportClick;
+            allExportButton = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton);
+            allExportButton.Caption = MENU_ALL_EXPORT;
+            allExportButton.Click += OnAllExportClick;
             commandBar.Visible = true;
         }
     }

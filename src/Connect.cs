@@ -28,8 +28,8 @@ namespace VisioShapeExporter
         private bool _debug = false;
         private CommandBars commandBars;
         private CommandBar commandBar;
-        private CommandBarButton commandBarButton;
-        private CommandBarButton commandBarButton2;
+        private CommandBarButton selectExportButton;
+        private CommandBarButton allExportButton;
         private Microsoft.Office.Interop.Visio.Application visioApplication;
         private Microsoft.Office.Interop.Visio.Application vsoApplication;
         private object addInInstance;
@@ -359,7 +359,7 @@ namespace VisioShapeExporter
             }
         }
 
-        private void OnCommandBarButtonClick2(CommandBarButton Ctrl, 
+        private void OnAllExportClick(CommandBarButton Ctrl, 
             ref bool CancelDefault)
         {
             try
@@ -391,7 +391,7 @@ namespace VisioShapeExporter
             }
         }
 
-        private void OnCommandBarButtonClick(CommandBarButton Ctrl, 
+        private void OnSelectExportClick(CommandBarButton Ctrl, 
             ref bool CancelDefault)
         {
             try
