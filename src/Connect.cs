@@ -114,8 +114,7 @@ namespace VisioShapeExporter
 
         private String getPath()
         {
-            String path = null;
-            path = System.IO.Directory.GetParent(System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop)).ToString();
+            String path = System.IO.Directory.GetParent(System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop)).ToString();
             path += System.IO.Path.DirectorySeparatorChar + ".vp" + "visiosendto";
             return path;
         }

@@ -71,7 +71,7 @@ namespace VisioShapeExporter
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(434, 72);
             this.Controls.Add(this.progressLabel);
-            this.Controls.Add(this.progressBar);;
+            this.Controls.Add(this.progressBar);
             this.DockPadding.All = 15;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
