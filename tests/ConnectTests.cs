@@ -144,9 +144,11 @@ public class ConnectTests : IDisposable
     {
         visio.OpenDocument(document, Names(20));
         visio.ActiveWindow.Selected.Add(((Visio.Page)visio.ActiveWindow.PageAsObj).Shapes[3]);
-        // The other command is clicked once while the selected shape is being exported.
+        // The other command is clicked once while the selected shape is being exported. The export
+        // is held for a moment here, so that the click's own thread tries to show the dialog while
+        // it is still up.
         EventHandler clickAll = null;
-        clickAll = (sender, e) => { label.TextChanged -= clickAll; Buttons()[1].Execute(); };
+        clickAll = (sender, e) => { label.TextChanged -= clickAll; Buttons()[1].Execute(); Thread.Sleep(500); };
         label.TextChanged += clickAll;
 
         Assert.Equal(HEADER + "\n  Shape3", Click(Buttons()[0]));
